@@ -207,8 +207,8 @@ namespace WelroMex
                         // because the completion handler clears it and WaitForEndOfSending spins
                         // until then.
                         SendingInProgress = true;
-                        SendEmail();
-                        WaitForEndOfSending();
+                        if (SendEmail())
+                            WaitForEndOfSending();
                     }
                     else
                         Application.Run(new frmSendEmail());
@@ -1025,10 +1025,9 @@ namespace WelroMex
                 {
                     using (Stream stream = resp.GetResponseStream())
                     {
-                        // OpenOrCreate does not truncate, so an older longer file of the same name
-                        // keeps its trailing bytes.
+                        // Create truncates an older file of the same name.
                         using (FileStream fileStream = new FileStream
-                                                       (destinationFileName, FileMode.OpenOrCreate, FileAccess.Write))
+                                                       (destinationFileName, FileMode.Create, FileAccess.Write))
                         {
                             byte[] b = new byte[4096];
 
