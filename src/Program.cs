@@ -548,10 +548,10 @@ namespace WelroMex
                         if (i == 1)
                         {
                             // For XML formats the companion ".xml" is derived from the first file
-                            // only: the last 10 characters of its name are replaced, so
+                            // only: the last 11 characters of its name are replaced, so
                             // "Doc_000001.gif" becomes "Doc.xml". It is added once per mail,
                             // before the first page.
-                            string sInfoFile = sRegFileName2.Substring(0, sRegFileName2.Length - 10) + ".xml";
+                            string sInfoFile = sRegFileName2.Substring(0, sRegFileName2.Length - 11) + ".xml";
                             if (sInfoFile != "")
                             {
                                 if (Common.CheckFileExists(FilePath + "\\" + sInfoFile))

@@ -91,7 +91,7 @@ namespace WelroMex
             this.lblSMTPUserName.Location = new System.Drawing.Point(12, 94);
             this.lblSMTPUserName.Name = "lblSMTPUserName";
             this.lblSMTPUserName.Size = new System.Drawing.Size(110, 20);
-            this.lblSMTPUserName.Text = "User name (sender):";
+            this.lblSMTPUserName.Text = "User name:";
             this.txtSMTPUserName.Location = new System.Drawing.Point(128, 91);
             this.txtSMTPUserName.Name = "txtSMTPUserName";
             this.txtSMTPUserName.Size = new System.Drawing.Size(300, 20);
@@ -184,11 +184,11 @@ namespace WelroMex
             this.btnOK.Text = "OK";
             this.btnOK.Click += new System.EventHandler(this.btnOK_Click);
             this.btnOK.TabIndex = 15;
-            this.btnCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
             this.btnCancel.Location = new System.Drawing.Point(353, 467);
             this.btnCancel.Name = "btnCancel";
             this.btnCancel.Size = new System.Drawing.Size(75, 23);
             this.btnCancel.Text = "Cancel";
+            this.btnCancel.Click += new System.EventHandler(this.btnCancel_Click);
             this.btnCancel.TabIndex = 16;
             // 
             // frmSettings

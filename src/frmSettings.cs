@@ -61,6 +61,11 @@ namespace WelroMex
             Close();
         }
 
+        private void btnCancel_Click(object sender, EventArgs e)
+        {
+            Close();
+        }
+
         private void frmSettings_FormClosed(object sender, FormClosedEventArgs e)
         {
             Program.RaiseFinishingEvent();
