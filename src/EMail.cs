@@ -96,6 +96,7 @@ namespace WelroMex
             }
             catch (Exception e)
             {
+                mmMessage.Dispose();
                 LastError = e.Message;
                 return false;
             }
