@@ -57,7 +57,7 @@ namespace WelroMex
         public static System.Threading.Mutex mtx;
 
         [DllImport("Shell32.dll", CharSet = CharSet.Ansi)]
-        private static extern long SHGetFolderPath(int hwndOwner, int nFolder, int hToken, int dwFlags, [Out][In] StringBuilder pszPath);
+        private static extern uint SHGetFolderPath(int hwndOwner, int nFolder, int hToken, int dwFlags, [Out][In] StringBuilder pszPath);
 
         /// <summary>
         /// The main entry point for the application.
@@ -86,8 +86,11 @@ namespace WelroMex
             try
             {
                 // Opening and creating are two steps, so a second instance started between them
-                // can still fail here; that case also exits with code 1.
-                mtx = new System.Threading.Mutex(true, sAppId);
+                // gets the existing mutex here without owning it; that case also exits with code 1.
+                bool bCreatedNew;
+                mtx = new System.Threading.Mutex(true, sAppId, out bCreatedNew);
+                if (!bCreatedNew)
+                    Environment.Exit(1);
             }
             catch (Exception)
             {
@@ -1039,6 +1042,7 @@ namespace WelroMex
                         }
                     }
                 }
+                resp.Close();
             }
             catch (Exception e)
             {

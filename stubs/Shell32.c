@@ -6,9 +6,9 @@
 #include <stdlib.h>
 
 #define CSIDL_APPDATA 26
-#define E_FAIL 0x80004005L
+#define E_FAIL 0x80004005u
 
-long SHGetFolderPath(int hwndOwner, int nFolder, int hToken, int dwFlags, char *pszPath)
+unsigned int SHGetFolderPath(int hwndOwner, int nFolder, int hToken, int dwFlags, char *pszPath)
 {
     const char *config = getenv("XDG_CONFIG_HOME");
     const char *home = getenv("HOME");
