@@ -31,6 +31,8 @@ namespace WelroMex
         private const int FFR_XML_BMP = 34;
         private const int FFR_XML_PDF = 35;
 
+        private const int CSIDL_APPDATA = 26;
+
         public static bool WriteLogs = false;
         public static string LoggingDir;
         public static bool SendMailSilently = false;
@@ -405,10 +407,9 @@ namespace WelroMex
                     if (sRegFileName.Substring(0, 4) == "http")
                     {
                         StringBuilder path = new StringBuilder(260);
-                        // The folder id passed here is the same number as FFR_HTML_GIF; a result
-                        // of 1 or E_FAIL is treated as failure and aborts attachment setup,
-                        // leaving Attachments empty.
-                        long r = SHGetFolderPath(0, FFR_HTML_GIF, 0, 0, path);
+                        // A result of 1 or E_FAIL is treated as failure and aborts attachment
+                        // setup, leaving Attachments empty.
+                        long r = SHGetFolderPath(0, CSIDL_APPDATA, 0, 0, path);
                         if (r == 1 || r == 0x80004005)
                         {
                             MessageBox.Show("Cannot read user app data directory", "Error");
