@@ -381,12 +381,12 @@ namespace WelroMex
                     // In plugin mode FileCount is 1, so this loop body runs once with the path
                     // from the third argument.
                     sRegFileName = Environment.GetCommandLineArgs()[3];
-                    int i2 = sRegFileName.LastIndexOf("\\");
-                    if (i2 == -1)
-                        i2 = sRegFileName.LastIndexOf("/");
+                    int iSeparator = sRegFileName.LastIndexOf("\\");
+                    if (iSeparator == -1)
+                        iSeparator = sRegFileName.LastIndexOf("/");
                     // The original file name is taken before any URL stripping, so it can serve as
                     // the local name when the file has to be downloaded.
-                    string sOriginalFileName = sRegFileName.Substring(i2 + 1, sRegFileName.Length - 1 - i2);
+                    string sOriginalFileName = sRegFileName.Substring(iSeparator + 1, sRegFileName.Length - 1 - iSeparator);
                     // Browser plugin paths arrive as file URLs; the prefix and the three slashes
                     // are stripped and only these few escapes are decoded. "%25" is decoded after
                     // "%20", so a literal "%2520" becomes "%20", not a space. A path shorter than
@@ -423,9 +423,9 @@ namespace WelroMex
                             sRegFileName = localFileName;
                         else
                         {
-                            int i3 = sRegFileName.IndexOf(":");
-                            if (i3 > 0)
-                                sRegFileName = sRegFileName.Substring(i3 + 1, sRegFileName.Length - 1 - i3);
+                            int iColon = sRegFileName.IndexOf(":");
+                            if (iColon > 0)
+                                sRegFileName = sRegFileName.Substring(iColon + 1, sRegFileName.Length - 1 - iColon);
                         }
                     }
                 }
@@ -438,15 +438,15 @@ namespace WelroMex
                 // FilePath keeps the directory of the last file processed; all attachments are
                 // assumed to share it, since they are later rebuilt as FilePath plus name. A name
                 // with no separator makes Substring throw.
-                int iGif = sRegFileName.LastIndexOf("\\");
-                if (iGif == -1)
-                    iGif = sRegFileName.LastIndexOf("/");
-                FilePath = sRegFileName.Substring(0, iGif);
-                string sRegFileName2 = sRegFileName.Substring(iGif + 1, sRegFileName.Length - (iGif + 1));
+                int iPos = sRegFileName.LastIndexOf("\\");
+                if (iPos == -1)
+                    iPos = sRegFileName.LastIndexOf("/");
+                FilePath = sRegFileName.Substring(0, iPos);
+                string sFileName = sRegFileName.Substring(iPos + 1, sRegFileName.Length - (iPos + 1));
                 // The extension is assumed to be exactly 4 characters including the dot (".htm",
                 // ".gif"); a longer or missing extension yields a wrong base name, and a name
                 // under 4 characters throws.
-                string sRegFileNameWithoutExtension1 = sRegFileName2.Substring(0, sRegFileName2.Length - 4);
+                string sFileNameWithoutExtension = sFileName.Substring(0, sFileName.Length - 4);
 
                 if (ZIPAttachment)
                 {
@@ -456,23 +456,23 @@ namespace WelroMex
                     // Example: "Report_000001(A)" gives "Report (A).zip". With a single file the
                     // whole base name is used. A name shorter than 7 characters before "(" makes
                     // Substring throw.
-                    if (sRegFileNameWithoutExtension1.LastIndexOf(")") == (sRegFileNameWithoutExtension1.Length - 1))
+                    if (sFileNameWithoutExtension.LastIndexOf(")") == (sFileNameWithoutExtension.Length - 1))
                     {
                         if (FileCount == 1)
-                            sZIPFile = sRegFileNameWithoutExtension1 + ".zip";
+                            sZIPFile = sFileNameWithoutExtension + ".zip";
                         else
                         {
-                            iGif = sRegFileNameWithoutExtension1.LastIndexOf("(");
-                            sZIPFile = sRegFileNameWithoutExtension1.Substring(0, iGif - 7) + " " +
-                                       sRegFileNameWithoutExtension1.Substring(iGif, sRegFileNameWithoutExtension1.Length - iGif) + ".zip";
+                            iPos = sFileNameWithoutExtension.LastIndexOf("(");
+                            sZIPFile = sFileNameWithoutExtension.Substring(0, iPos - 7) + " " +
+                                       sFileNameWithoutExtension.Substring(iPos, sFileNameWithoutExtension.Length - iPos) + ".zip";
                         }
                     }
                     else
                     {
                         if (FileCount == 1)
-                            sZIPFile = sRegFileNameWithoutExtension1 + ".zip";
+                            sZIPFile = sFileNameWithoutExtension + ".zip";
                         else
-                            sZIPFile = sRegFileNameWithoutExtension1.Substring(0, sRegFileNameWithoutExtension1.Length - 6) + ".zip";
+                            sZIPFile = sFileNameWithoutExtension.Substring(0, sFileNameWithoutExtension.Length - 6) + ".zip";
                     }
                     // The archive is written to the temp folder and removed by DeleteZIPFile after
                     // sending.
@@ -502,9 +502,9 @@ namespace WelroMex
 
                     if (FileFormat == FFR_HTML)
                     { // Check additional files for HTML format, only for ZIP containing
-                        string sHTM = sRegFileNameWithoutExtension1 + ".htm";
-                        string sCSS = sRegFileNameWithoutExtension1 + ".css";
-                        string sItems = sRegFileNameWithoutExtension1 + "_items";
+                        string sHTM = sFileNameWithoutExtension + ".htm";
+                        string sCSS = sFileNameWithoutExtension + ".css";
+                        string sItems = sFileNameWithoutExtension + "_items";
 
                         if (Common.CheckFileExists(FilePath + "\\" + sCSS))
                             scZipper.CompressFiles(sZIPFileNameWithPath, (FilePath + "\\" + sCSS));
@@ -555,7 +555,7 @@ namespace WelroMex
                             // only: the last 11 characters of its name are replaced, so
                             // "Doc_000001.gif" becomes "Doc.xml". It is added once per mail,
                             // before the first page.
-                            string sInfoFile = sRegFileName2.Substring(0, sRegFileName2.Length - 11) + ".xml";
+                            string sInfoFile = sFileName.Substring(0, sFileName.Length - 11) + ".xml";
                             if (sInfoFile != "")
                             {
                                 if (Common.CheckFileExists(FilePath + "\\" + sInfoFile))
@@ -568,29 +568,29 @@ namespace WelroMex
 
                     // Only the bare name is stored; senders rebuild the full path from FilePath.
                     // Missing files are still listed so the attachment step can report them.
-                    Attachments.Add(sRegFileName2);
+                    Attachments.Add(sFileName);
                     if (!Common.CheckFileExists(sRegFileName))
                         MissingFiles += string.Format("'{0}'\r\n", sRegFileName);
 
-                    string sGif = "";
+                    string sImageFile = "";
                     if (FileFormat == FFR_HTML_GIF)
-                        sGif = sRegFileNameWithoutExtension1 + ".gif";
+                        sImageFile = sFileNameWithoutExtension + ".gif";
 
                     if (FileFormat == FFR_HTML_PNG)
-                        sGif = sRegFileNameWithoutExtension1 + ".png";
+                        sImageFile = sFileNameWithoutExtension + ".png";
 
                     if (FileFormat == FFR_HTML_JPG)
-                        sGif = sRegFileNameWithoutExtension1 + ".jpg";
+                        sImageFile = sFileNameWithoutExtension + ".jpg";
 
                     if (FileFormat == FFR_HTML_BMP)
-                        sGif = sRegFileNameWithoutExtension1 + ".bmp";
+                        sImageFile = sFileNameWithoutExtension + ".bmp";
 
-                    if (sGif != "")
+                    if (sImageFile != "")
                     {
-                        if (Common.CheckFileExists(FilePath + "\\" + sGif))
-                            Attachments.Add(sGif);
+                        if (Common.CheckFileExists(FilePath + "\\" + sImageFile))
+                            Attachments.Add(sImageFile);
                         else
-                            MissingFiles += string.Format("'{0}'\r\n", FilePath + "\\" + sGif);
+                            MissingFiles += string.Format("'{0}'\r\n", FilePath + "\\" + sImageFile);
                     }
                 }
             }
@@ -853,12 +853,12 @@ namespace WelroMex
             while ((sText = srFile.ReadLine()) != null)
                 if (sText.IndexOf("font-family: \"Webfont") != -1)
                 {
-                    int i1 = sText.IndexOf("font-family: \"Webfont");
+                    int iFontFamily = sText.IndexOf("font-family: \"Webfont");
                     // Skips the 14 characters of "font-family: \"" so the name starts at
                     // "Webfont", and drops the last 2 characters of the line, assumed to be the
                     // closing quote and ";". Example: "font-family: \"Webfont3\";" gives
                     // "Webfont3". Duplicates are kept out so each font file is zipped once.
-                    string sFont = sText.Substring(i1 + 14, (sText.Length - (i1 + 14 + 2)));
+                    string sFont = sText.Substring(iFontFamily + 14, (sText.Length - (iFontFamily + 14 + 2)));
                     if (!(aFontNames.Contains(sFont)))
                         aFontNames.Add(sFont);
                 }
@@ -952,17 +952,17 @@ namespace WelroMex
             string[] sSeparators = {";"};
             // Addresses are separated by ";"; empty and whitespace entries are skipped and each
             // address is trimmed. iType values outside 0 to 2 add nothing.
-            string[] sdsAddresses = sEmailsString.Split(sSeparators, StringSplitOptions.None);
-            for (int i = 0; i < sdsAddresses.Length; i++)
+            string[] sAddresses = sEmailsString.Split(sSeparators, StringSplitOptions.None);
+            for (int i = 0; i < sAddresses.Length; i++)
             {
-                if (sdsAddresses[i].Trim().Length != 0)
+                if (sAddresses[i].Trim().Length != 0)
                 {
                     if (iType == 0)
-                        mMapi.AddTo(sdsAddresses[i].Trim());
+                        mMapi.AddTo(sAddresses[i].Trim());
                     if (iType == 1)
-                        mMapi.AddCc(sdsAddresses[i].Trim());
+                        mMapi.AddCc(sAddresses[i].Trim());
                     if (iType == 2)
-                        mMapi.AddBcc(sdsAddresses[i].Trim());
+                        mMapi.AddBcc(sAddresses[i].Trim());
                 }
             }
         }
@@ -973,17 +973,17 @@ namespace WelroMex
             string[] sSeparators = { ";" };
             // Same splitting rules as the MAPI overload, so both senders get identical recipient
             // lists.
-            string[] sdsAddresses = sEmailsString.Split(sSeparators, StringSplitOptions.None);
-            for (int i = 0; i < sdsAddresses.Length; i++)
+            string[] sAddresses = sEmailsString.Split(sSeparators, StringSplitOptions.None);
+            for (int i = 0; i < sAddresses.Length; i++)
             {
-                if (sdsAddresses[i].Trim().Length != 0)
+                if (sAddresses[i].Trim().Length != 0)
                 {
                     if (iType == 0)
-                        eEmail.AddTo(sdsAddresses[i].Trim());
+                        eEmail.AddTo(sAddresses[i].Trim());
                     if (iType == 1)
-                        eEmail.AddCc(sdsAddresses[i].Trim());
+                        eEmail.AddCc(sAddresses[i].Trim());
                     if (iType == 2)
-                        eEmail.AddBcc(sdsAddresses[i].Trim());
+                        eEmail.AddBcc(sAddresses[i].Trim());
                 }
             }
         }
